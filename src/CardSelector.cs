@@ -72,6 +72,7 @@ public class CardSelector : MonoBehaviour
                             // around the vertical axis to face the camera.
                             selectedObject.transform.LookAt(new Vector3(arCam.transform.position.x, selectedObject.transform.position.y, arCam.transform.position.z));
                             selectedObject.transform.Find("AR Card(Clone)").gameObject.SetActive(true);
+                            SelectedItem.currentSelectedCard = selectedObject.transform.Find("AR Card(Clone)").gameObject;
                            
                             cardOpened = true;
                         }
