@@ -1,7 +1,8 @@
 // Plain stand-in for the Azure Spatial Anchors Unity SDK (SpatialAnchorManager) and its cloud,
 // which can't be reached here. The session's readiness to create an anchor grows with the
 // distance the camera has moved and the AR feature points seen, never with time. The cloud is a
-// folder of files, named by the ANCHOR_CLOUD_DIR setting (default: anchor-cloud in the temp folder).
+// folder of files, named by the ANCHOR_CLOUD_DIR setting (default: anchor-cloud in the temp folder);
+// each call to it answers on the next frame.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -57,15 +58,17 @@ namespace Microsoft.Azure.SpatialAnchors.Unity
 
         public static async Task SetAsync(string key, string value)
         {
+            await Task.Yield();
             Directory.CreateDirectory(Folder);
-            await File.WriteAllTextAsync(Path.Combine(Folder, key), value);
+            File.WriteAllText(Path.Combine(Folder, key), value);
         }
 
         /// <summary>The value stored under the key, or null.</summary>
         public static async Task<string> GetAsync(string key)
         {
+            await Task.Yield();
             string path = Path.Combine(Folder, key);
-            return File.Exists(path) ? await File.ReadAllTextAsync(path) : null;
+            return File.Exists(path) ? File.ReadAllText(path) : null;
         }
     }
 }
