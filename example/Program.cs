@@ -33,7 +33,7 @@ public static class Example
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit") Execute(line);
     }
 
-    /// <summary>Runs one typed command, then frames: one, or as many as "wait" asks.</summary>
+    /// <summary>Runs one typed command, then two frames, or as many as "wait" asks.</summary>
     public static void Execute(string line)
     {
         string[] words = line.Trim().Split(' ', 2);
@@ -41,7 +41,7 @@ public static class Example
         string[] pair = rest.Split(" = ", 2);
         float[] numbers = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => float.TryParse(w, out float n) ? n : 0).ToArray();
         Transform camera = Camera.main?.transform;
-        int frames = 1;
+        int frames = 2;
         try
         {
             switch (words[0])

@@ -46,10 +46,6 @@ namespace UnityEngine
                 pendingScene = -1;
                 scenes[activeScene].build();
             }
-            List<(SendOrPostCallback d, object state)> work;
-            lock (posted) { work = posted.ToList(); posted.Clear(); }
-            foreach (var item in work) Run(() => item.d(item.state));
-
             var behaviours = Active().SelectMany(o => o.components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
             foreach (var b in behaviours.Where(b => !b.started))
             {
@@ -57,6 +53,10 @@ namespace UnityEngine
                 Run(() => Call(b, "Start"));
             }
             foreach (var b in behaviours.Where(b => b.gameObject.activeInHierarchy)) Run(() => Call(b, "Update"));
+            // As in Unity, awaited calls continue after Update.
+            List<(SendOrPostCallback d, object state)> work;
+            lock (posted) { work = posted.ToList(); posted.Clear(); }
+            foreach (var item in work) Run(() => item.d(item.state));
             foreach (var c in coroutines.ToList())
             {
                 if (!c.owner.gameObject.activeInHierarchy) coroutines.Remove(c);
@@ -67,11 +67,8 @@ namespace UnityEngine
             frame++;
         }
 
-        static void Call(MonoBehaviour b, string method)
-        {
-            try { b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null); }
-            catch (TargetInvocationException e) { throw e.InnerException; }
-        }
+        static void Call(MonoBehaviour b, string method) =>
+            b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
 
         // As in Unity, a script's exception is logged and the frame goes on; a repeat of the last
         // one is collapsed, as the console does.
@@ -80,6 +77,7 @@ namespace UnityEngine
             try { action(); }
             catch (Exception e)
             {
+                if (e is TargetInvocationException) e = e.InnerException;
                 string text = e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim();
                 if (text != lastError) Debug.Log(text);
                 lastError = text;
