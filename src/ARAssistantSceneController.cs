@@ -161,8 +161,9 @@ public class ARAssistantSceneController : MonoBehaviour
         else if(appStateManager.currentOutputMessage == "Restored Scenery data from cloud OK.")
         {
             // This runs on every frame while the restore message stays current; it hides the
-            // object tagged "Selector" and enables cardSelector.
-            GameObject.FindWithTag("Selector").gameObject.SetActive(false);
+            // object tagged "Selector" while an active one is found, and enables cardSelector.
+            GameObject selector = GameObject.FindWithTag("Selector");
+            if (selector != null) selector.SetActive(false);
             cardSelector.SetActive(true);
         }
         else if (appStateManager.currentOutputMessage == "Saving Scenery data to cloud...")

@@ -94,7 +94,7 @@ public class AreaTargetSceneController : MonoBehaviour
     void Update()
     {
         // Only the scan-done panel is limited to one showing. The button and sprite settings after
-        // it are applied again on every frame while this state holds.
+        // it are applied again on every frame while this state holds; Save leaves this state.
         if(appStateManager.currentUIState == UIStateEnum.SceneryButtonsOnly_CreateScenery_SaveSceneryOnly)
         {
             if(!showInstructionPanel2)
@@ -176,8 +176,9 @@ public class AreaTargetSceneController : MonoBehaviour
     private void UIButton_Save_Click()
     {
         // CreateJson is called before the buttons are hidden, and the instruction panel is then
-        // shown over the scene.
+        // shown over the scene. Leaving the scenery state keeps Update from showing them again.
         pointcloudVisualizer.CreateJson();
+        appStateManager.currentUIState = UIStateEnum.AllButtonsDisabled;
         uIButtonPlace.SetActive(false);
         uIButtonSave.SetActive(false);
         instructionPanel1.SetActive(true);

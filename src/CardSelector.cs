@@ -14,8 +14,8 @@ public class CardSelector : MonoBehaviour
     GameObject selectedObject;
 
     /// <summary>
-    /// One flag serves all items, so whether a tap opens or closes alternates with each tap, no
-    /// matter which item was hit.
+    /// Whether the last opened card is still open; a tap closes the hit item's card only when it
+    /// is that card, and otherwise opens it.
     /// </summary>
     private bool cardOpened;
 
@@ -58,7 +58,7 @@ public class CardSelector : MonoBehaviour
                         Debug.Log("hited " + hit.transform.gameObject.name);
                         selectedObject = hit.transform.gameObject;
 
-                        if (cardOpened)
+                        if (cardOpened && SelectedItem.currentSelectedCard == selectedObject.transform.Find("AR Card(Clone)").gameObject)
                         {
                             hitedAnimator.Play("ScaleUp_Reversed");
                             selectedObject.transform.Find("AR Card(Clone)").gameObject.SetActive(false);

@@ -108,8 +108,11 @@ public class SceneTests
         Run("tap 10 10");
         Assert.True(Items[0].Find("AR Card(Clone)").gameObject.activeSelf);
         Assert.Contains("not hited", output.ToString());
-        Run("tap 540 960");
+        Run("move 0 0 2", "turn 90", "tap 540 960");
         Assert.False(Items[0].Find("AR Card(Clone)").gameObject.activeSelf);
+        Assert.True(Items[1].Find("AR Card(Clone)").gameObject.activeSelf);
+        Run("tap 540 960");
+        Assert.False(Items[1].Find("AR Card(Clone)").gameObject.activeSelf);
     }
 
     [Fact]
@@ -135,7 +138,9 @@ public class SceneTests
     public void AreaSceneSavesThePointCloudAndWritesDescriptionsIntoTheSelectedCard()
     {
         CreateAnchor("Area Target");
-        Run("click " + Panel + "PlaceButton", "click UX/Canvas/SaveButton", "wait 3");
+        Run("click " + Panel + "PlaceButton", "click UX/Canvas/SaveButton");
+        Assert.False(Shown(Panel + "PlaceButton") || Shown("UX/Canvas/SaveButton"));
+        Run("wait 3");
         string folder = Environment.GetEnvironmentVariable("ANCHOR_CLOUD_DIR");
         Assert.Equal(60, File.ReadAllText(Directory.GetFiles(folder, "pointcloud-*").Single()).Split("\"x\"").Length - 1);
         Assert.True(Shown("UX/Canvas/Back To Menu Button"));
