@@ -49,15 +49,15 @@ public class ARAssistantSceneController : MonoBehaviour
     public GameObject backtoMenuButton;
 
     /// <summary>
-    /// Despite its name, this is set the first time the scenery state is reached in Update, not by
-    /// saving; it makes the switch to the scenery buttons happen once.
+    /// Set the first time the scenery state is reached in Update; it makes the switch to the
+    /// scenery buttons happen once.
     /// </summary>
-    private bool anchorSaved = false;
+    private bool sceneryButtonsShown = false;
     /// <summary>
     /// One-shot guards: each keeps a coroutine or the automatic restore call from being started
     /// again on every later frame in which its condition still holds.
     /// </summary>
-    private bool showInstructionPanel2;
+    private bool showScanDonePanel;
     private bool restoreSceneClicked;
     private bool showSavedPanel;
 
@@ -116,12 +116,12 @@ public class ARAssistantSceneController : MonoBehaviour
         if(appStateManager.currentUIState == UIStateEnum.SceneryButtonsOnly_CreateScenery_SaveSceneryOnly)
         {
             
-            if(!anchorSaved)
+            if(!sceneryButtonsShown)
             {
-                if(!showInstructionPanel2)
+                if(!showScanDonePanel)
                 {
                     StartCoroutine(ShowScaningDonePanel());
-                    showInstructionPanel2 = true;
+                    showScanDonePanel = true;
                 }
                 
                 uIButtonCreateCard.transform.Find("Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("Icons/Form");
@@ -129,7 +129,7 @@ public class ARAssistantSceneController : MonoBehaviour
                 uIButtonPlace.SetActive(true);
                 uIButtonSave.SetActive(true);
                 progressBar.SetActive(false);
-                anchorSaved = true;
+                sceneryButtonsShown = true;
             }     
         }
 

@@ -46,7 +46,7 @@ public class AreaTargetSceneController : MonoBehaviour
     /// One-shot guards for the scan-done coroutine, the automatic restore and the saved-panel
     /// coroutine.
     /// </summary>
-    private bool showInstructionPanel2;
+    private bool showScanDonePanel;
     private bool restoreSceneClicked;
     private bool showSavedPanel;
 
@@ -97,10 +97,10 @@ public class AreaTargetSceneController : MonoBehaviour
         // it are applied again on every frame while this state holds; Save leaves this state.
         if(appStateManager.currentUIState == UIStateEnum.SceneryButtonsOnly_CreateScenery_SaveSceneryOnly)
         {
-            if(!showInstructionPanel2)
+            if(!showScanDonePanel)
             {
                 StartCoroutine(ShowScaningDonePanel());
-                showInstructionPanel2 = true;
+                showScanDonePanel = true;
             }
             uIButtonPlace.SetActive(true);
             uIButtonPlace.transform.Find("Image").GetComponent<Image>().sprite = Resources.Load<Sprite>("Icons/Dummy");
